@@ -88,9 +88,9 @@ namespace Android.Graphics
 
         internal readonly SKPaint Skia = new SKPaint();
 
-        public bool Dither { get => Skia.IsDither; set => Skia.IsDither = value; }
-        public Color Color { get => new Color(Skia.Color); set => Skia.Color = value.Skia; }
-        public float StrokeWidth { get => Skia.StrokeWidth; set => Skia.StrokeWidth = value; }
+        public bool Dither { set => Skia.IsDither = value; }
+        public Color Color { set => Skia.Color = value.Skia; }
+        public float StrokeWidth { set => Skia.StrokeWidth = value; }
 
         public void SetStyle(Style style)
         {
