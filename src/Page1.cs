@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Threading.Tasks;
 using Android.Graphics;
 using Android.Media;
 using System.Runtime.CompilerServices;
@@ -99,14 +100,14 @@ namespace CalraNex
         /// Any failure while decoding or detecting is swallowed, so a bad image just leaves its
         /// slot unset.
         /// </summary>
-        private void ServicoPhoto_ImageSelected(object sender, ImageSourceEventArgs e)
+        async private void ServicoPhoto_ImageSelected(object sender, ImageSourceEventArgs e)
         {
     
             try
             {
                 pathFile = e.Path;
 
-                this.detectFaces(e.BitmapX, e.ImageSource);
+                await this.detectFaces(e.BitmapX, e.ImageSource);
             }
             catch (Exception)
             {
@@ -120,8 +121,10 @@ namespace CalraNex
         /// Detects faces, draws a box on the first one, shows it, then stores a downscaled copy and
         /// score in slot idFoto. Nothing is stored when no face is found.
         /// </summary>
-        async private void detectFaces(Bitmap source, ImageSource imagesource)
+        async private Task detectFaces(Bitmap source, ImageSource imagesource)
         {
+            // Read before the awaits, as a button may change idFoto while the copies compress.
+            int idFotoAtual = idFoto;
             int width = source.Width;
             int height = source.Height;
 
@@ -204,12 +207,13 @@ namespace CalraNex
                 MemoryStream ms2 = new MemoryStream();
                 await ourBitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, 50, ms2);
                 byte[] imageByteArray2 = ms2.ToArray();
+                ourBitmap.Recycle();
 
                 
 
                 // Slot 0 must be filled first, because candidate scores use meuFatorDimensoes from
                 // it.
-                switch (idFoto)
+                switch (idFotoAtual)
                 {
                     case 0:
                         idFoto0 = true;
@@ -249,6 +253,7 @@ namespace CalraNex
 
 
             }
+            bitmap565.Recycle();
         }
 
         async private void appBarButtonLoadFoto_Click(object sender, EventArgs e)

@@ -77,9 +77,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PhotoWithNoFaceStoresNothing()
+        public void PhotoWithNoFaceOrNoPictureStoresNothing()
         {
-            var output = Run(folder, "Photo", Sky, "Add");
+            var notes = Path.Combine(folder, "notes.png");
+            File.WriteAllText(notes, "not a picture");
+
+            var output = Run(folder, "Photo", notes, "Photo", Sky, "Add");
 
             Assert.Null(Find<Image>("PhotoCanvasCopia").Source);
             Assert.Contains("First add your photo", output);

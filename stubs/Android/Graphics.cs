@@ -35,6 +35,11 @@ namespace Android.Graphics
             return new Bitmap(source.Skia.Resize(new SKSizeI(width, height), sampling));
         }
 
+        public void Recycle()
+        {
+            Skia.Dispose();
+        }
+
         public Task<bool> CompressAsync(CompressFormat format, int quality, Stream stream)
         {
             var encoded = format == CompressFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg;

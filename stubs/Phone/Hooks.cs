@@ -28,12 +28,8 @@ namespace Phone
             var path = Console.ReadLine()?.Trim();
             if (string.IsNullOrEmpty(path))
                 return;
+            // As the page expects, a file that does not decode is handed on with no bitmap.
             var bitmap = BitmapFactory.DecodeFile(path);
-            if (bitmap == null)
-            {
-                Console.WriteLine($"gallery: not a picture: {path}");
-                return;
-            }
             ImageSelected?.Invoke(this, new ImageSourceEventArgs(ImageSource.FromFile(path), path, bitmap));
         }
     }
