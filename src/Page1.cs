@@ -5,8 +5,6 @@ using System.IO;
 using System.Threading.Tasks;
 using Android.Graphics;
 using Android.Media;
-using System.Runtime.CompilerServices;
-using Android.Hardware;
 
 namespace CalraNex
 {
