@@ -15,11 +15,11 @@ namespace CalraNex
             this.ImageSource = imageSource;
             this.Path = path;
             // The bitmap is what face detection reads; the ImageSource alone is not enough for it.
-            this.BitmapX = bitmap;
+            this.Bitmap = bitmap;
         }
 
         public ImageSource ImageSource { get; private set; }
         public string Path { get; private set; }
-        public Bitmap BitmapX { get; private set; }
+        public Bitmap Bitmap { get; private set; }
     }
 }

@@ -105,7 +105,7 @@ namespace CalraNex
             {
                 pathFile = e.Path;
 
-                await this.detectFaces(e.BitmapX, e.ImageSource);
+                await this.detectFaces(e.Bitmap, e.ImageSource);
             }
             catch (Exception)
             {
