@@ -41,12 +41,12 @@ namespace CalraNex
         /// <summary>
         /// Confidence of the user's face, taken from slot 0 and compared against each candidate.
         /// </summary>
-        double meuFatorDimensoes;
+        double minhaConfianca;
         /// <summary>
         /// Index 0 stays 0 and is skipped; entries 1 to 5 hold the absolute confidence difference
         /// to the user.
         /// </summary>
-        double[] listaFatorDimensoes;
+        double[] listaDiferencaConfianca;
 
         MyBanner myBanner;
 
@@ -67,7 +67,7 @@ namespace CalraNex
             servicoPhoto = DependencyService.Get<IPhoto>();
             servicoPhoto.ImageSelected += ServicoPhoto_ImageSelected;
 
-            listaFatorDimensoes = new double[6] { 0, 0, 0, 0, 0, 0 };
+            listaDiferencaConfianca = new double[6] { 0, 0, 0, 0, 0, 0 };
 
             var tapCopia1 = new TapGestureRecognizer();
             tapCopia1.Tapped += PhotoCanvasCopia1Tap_Tapped;
@@ -209,40 +209,40 @@ namespace CalraNex
 
                 
 
-                // Slot 0 must be filled first, because candidate scores use meuFatorDimensoes from
+                // Slot 0 must be filled first, because candidate scores use minhaConfianca from
                 // it.
                 switch (idFotoAtual)
                 {
                     case 0:
                         idFoto0 = true;
                         PhotoCanvasCopia.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
-                        meuFatorDimensoes = confidence;
+                        minhaConfianca = confidence;
                         break;
                     case 1:
                         idFoto1 = true;
                         PhotoCanvasCopia1.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
                         // A smaller difference means a closer match in the Ok ranking.
-                        listaFatorDimensoes[1] = Math.Abs(meuFatorDimensoes - confidence);
+                        listaDiferencaConfianca[1] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 2:
                         idFoto2 = true;
                         PhotoCanvasCopia2.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
-                        listaFatorDimensoes[2] = Math.Abs(meuFatorDimensoes - confidence);
+                        listaDiferencaConfianca[2] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 3:
                         idFoto3 = true;
                         PhotoCanvasCopia3.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
-                        listaFatorDimensoes[3] = Math.Abs(meuFatorDimensoes - confidence);
+                        listaDiferencaConfianca[3] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 4:
                         idFoto4 = true;
                         PhotoCanvasCopia4.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
-                        listaFatorDimensoes[4] = Math.Abs(meuFatorDimensoes - confidence);
+                        listaDiferencaConfianca[4] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 5:
                         idFoto5 = true;
                         PhotoCanvasCopia5.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
-                        listaFatorDimensoes[5] = Math.Abs(meuFatorDimensoes - confidence);
+                        listaDiferencaConfianca[5] = Math.Abs(minhaConfianca - confidence);
                         break;
 
                 }
@@ -355,13 +355,13 @@ namespace CalraNex
             {
                 // A difference of exactly 0 is treated as no candidate, so a candidate equal to
                 // the user is never chosen.
-                if (i != 0 && listaFatorDimensoes[i] != 0)
+                if (i != 0 && listaDiferencaConfianca[i] != 0)
                 {
                     try
                     {
                         // Equal differences collide as dictionary keys; the later duplicate is
                         // dropped, so the lower slot wins ties.
-                        listaOrdenada.Add(listaFatorDimensoes[i], i);
+                        listaOrdenada.Add(listaDiferencaConfianca[i], i);
                     }
                     catch (Exception)
                     {
