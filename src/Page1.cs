@@ -186,26 +186,26 @@ namespace CalraNex
                 // 1000x700 gives factor 3 and 333x233, so a side can stay slightly above 320.
                 if(width > 320 || height > 320)
                 {
-                    double fatorReduzirDimensoes = width / 320d;
-                    double fatorReduzirDimensoes2 = height / 320d;
+                    double fatorReduzirLargura = width / 320d;
+                    double fatorReduzirAltura = height / 320d;
 
-                    int fatorFinal = (int)fatorReduzirDimensoes;
+                    int fatorFinal = (int)fatorReduzirLargura;
 
-                    if (fatorReduzirDimensoes < fatorReduzirDimensoes2)
-                        fatorFinal = (int)fatorReduzirDimensoes2;
+                    if (fatorReduzirLargura < fatorReduzirAltura)
+                        fatorFinal = (int)fatorReduzirAltura;
 
                     width = width / fatorFinal;
                     height = height / fatorFinal;
                 }
 
 
-                Bitmap ourBitmap = Android.Graphics.Bitmap.CreateScaledBitmap(source, width ,
+                Bitmap bitmapCopia = Android.Graphics.Bitmap.CreateScaledBitmap(source, width ,
                     height , false);
 
-                MemoryStream ms2 = new MemoryStream();
-                await ourBitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, 50, ms2);
-                byte[] imageByteArray2 = ms2.ToArray();
-                ourBitmap.Recycle();
+                MemoryStream msCopia = new MemoryStream();
+                await bitmapCopia.CompressAsync(Bitmap.CompressFormat.Jpeg, 50, msCopia);
+                byte[] imageByteArrayCopia = msCopia.ToArray();
+                bitmapCopia.Recycle();
 
                 
 
@@ -215,33 +215,33 @@ namespace CalraNex
                 {
                     case 0:
                         idFoto0 = true;
-                        PhotoCanvasCopia.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         minhaConfianca = confidence;
                         break;
                     case 1:
                         idFoto1 = true;
-                        PhotoCanvasCopia1.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia1.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         // A smaller difference means a closer match in the Ok ranking.
                         listaDiferencaConfianca[1] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 2:
                         idFoto2 = true;
-                        PhotoCanvasCopia2.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia2.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         listaDiferencaConfianca[2] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 3:
                         idFoto3 = true;
-                        PhotoCanvasCopia3.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia3.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         listaDiferencaConfianca[3] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 4:
                         idFoto4 = true;
-                        PhotoCanvasCopia4.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia4.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         listaDiferencaConfianca[4] = Math.Abs(minhaConfianca - confidence);
                         break;
                     case 5:
                         idFoto5 = true;
-                        PhotoCanvasCopia5.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArray2));
+                        PhotoCanvasCopia5.Source = ImageSource.FromStream(() => new MemoryStream(imageByteArrayCopia));
                         listaDiferencaConfianca[5] = Math.Abs(minhaConfianca - confidence);
                         break;
 
