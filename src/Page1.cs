@@ -145,7 +145,7 @@ namespace CalraNex
 
             canvas.DrawBitmap(source, 0, 0, ditherPaint);
             // At most 50 faces are reported, matching the array size above.
-            fd = new FaceDetector(width, height, 50);
+            fd = new FaceDetector(width, height, faces.Length);
             int count = fd.FindFaces(bitmap565, faces);
 
             PointF midpoint = new PointF();
@@ -199,7 +199,7 @@ namespace CalraNex
                 }
 
 
-                Bitmap bitmapCopia = Android.Graphics.Bitmap.CreateScaledBitmap(source, width ,
+                Bitmap bitmapCopia = Bitmap.CreateScaledBitmap(source, width ,
                     height , false);
 
                 MemoryStream msCopia = new MemoryStream();
@@ -351,7 +351,7 @@ namespace CalraNex
             SortedDictionary<double, double> listaOrdenada = new SortedDictionary<double, double>();
 
 
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < listaDiferencaConfianca.Length; i++)
             {
                 // A difference of exactly 0 is treated as no candidate, so a candidate equal to
                 // the user is never chosen.
@@ -426,10 +426,7 @@ namespace CalraNex
             painelCabecalho.WidthRequest = 400;
 
 
-            var result = await DependencyService.Get<IScreenshotManager>().CaptureAsync();
-
-
-            byte[] imagem = result;
+            byte[] imagem = await DependencyService.Get<IScreenshotManager>().CaptureAsync();
 
             try
             {
